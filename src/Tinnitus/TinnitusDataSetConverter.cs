@@ -1,0 +1,64 @@
+using System;
+using Common.Data.Common;
+using Common.Data.Helpers;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace Common.Data.Tinnitus
+{
+    /// <summary>
+    /// Read-only converter: JSON strings become byte arrays, and object tokens and any other types
+    /// come back as null.
+    /// </summary>
+    public class TinnitusDataSetConverter : JsonConverter
+    {
+        public static TinnitusDataSet Target;
+
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+        {
+            if (objectType == typeof(byte[]))
+            {
+                try
+                {
+                    // An object token yields null without the reader being advanced past it.
+                    if (reader.TokenType == JsonToken.StartObject)
+                        return null;
+
+                    if (reader.TokenType == JsonToken.String)
+                    {
+                        // The string is read through JToken so that Json.NET's byte[] conversion
+                        // handles the base64 text.
+                        var jsonContext = JToken.Load(reader);
+                        var blobData = jsonContext.ToObject<byte[]>();
+
+                        return blobData;
+                    }
+                }
+                catch (Exception e)
+                {
+                    SuiteTools.ErrorLogger.Log("TinnitusData", e);
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Serializing uses the default writer, since WriteJson is never called.
+        /// </summary>
+        public override bool CanWrite
+        {
+            get { return false; }
+        }
+
+        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override bool CanConvert(Type type)
+        {
+            return type == typeof(AsyncObservableDataCollection<TinnitusPoint>)
+                   || type == typeof(byte[]);
+        }
+    }
+}
