@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
+using Common.Data.Enums;
 using Common.Data.Sql;
 using Common.Interfaces.Data;
 using Common.Interfaces.Enums;

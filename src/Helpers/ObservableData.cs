@@ -81,6 +81,14 @@ public class ObservableData : PropertyChangeHelper, IObservableData
         base.OnPropertyChanged( propertyName );
     }
 
+    /// <summary>
+    /// The four flag properties, whose changes are state rather than data.
+    /// </summary>
+    internal static bool IsStateProperty(string propertyName)
+    {
+        return propertyName == nameof(HasData) || propertyName == nameof(HasNewData) || propertyName == nameof(IsModified) || propertyName == nameof(IsReadOnly);
+    }
+
     public virtual object Clone()
     {
         // The flags are copied explicitly so the clone reports the same state. Backup depends on

@@ -4,7 +4,7 @@ namespace Common.Data.Helpers.Calc
     using System.Collections.Generic;
     using System.Runtime.CompilerServices;
 
-    using Common.Data.Aud.Audiometry;
+    using global::Common.Data.Aud.Audiometry;
 
     /// <summary>
     /// Calculator for Articulation Index (AI) based on audiogram data.

@@ -5,8 +5,8 @@ namespace Common.Data.Helpers.Calc
     using System.Linq;
     using System.Runtime.CompilerServices;
 
-    using Common.Interfaces.Core.Common;
-    using Common.Interfaces.Enums;
+    using global::Common.Interfaces.Core.Common;
+    using global::Common.Interfaces.Enums;
 
     /// <summary>
     /// Provides sound level weighting corrections for signal measurements.

@@ -1,6 +1,6 @@
 namespace Common.Data.Helpers.Calc
 {
-    using Common.Interfaces.Core.Common;
+    using global::Common.Interfaces.Core.Common;
 
     public class GainPointLinearAverager : PointAverager<GainPoint>
     {

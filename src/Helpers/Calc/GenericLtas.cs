@@ -5,7 +5,7 @@ namespace Common.Data.Helpers.Calc
     using System.Linq;
     using System.Runtime.CompilerServices;
 
-    using Common.Interfaces.Core.Common;
+    using global::Common.Interfaces.Core.Common;
 
     using Seldavex.MvvmTools.Helpers.Implementations;
 

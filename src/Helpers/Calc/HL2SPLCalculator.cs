@@ -4,8 +4,8 @@ namespace Common.Data.Helpers.Calc
     using System.Collections.Generic;
     using System.Linq;
 
-    using Common.Data.Aud.Audiometry;
-    using Common.Interfaces.Enums;
+    using global::Common.Data.Aud.Audiometry;
+    using global::Common.Interfaces.Enums;
 
     public class HL2SPLCalculator
     {

@@ -2,8 +2,8 @@ namespace Common.Data.Helpers.Calc
 {
     using System;
 
-    using Common.Data.Aud.Audiometry;
-    using Common.Interfaces.Enums;
+    using global::Common.Data.Aud.Audiometry;
+    using global::Common.Interfaces.Enums;
 
     /// <summary>
     /// Estimates uncomfortable loudness levels from hearing thresholds.

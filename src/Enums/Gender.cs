@@ -1,0 +1,9 @@
+namespace Common.Data.Enums
+{
+    public enum Gender
+    {
+        Unknown,
+        Male,
+        Female
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Interfaces.Access
+{
+    public interface IUser
+    {
+    }
+}
