@@ -20,9 +20,12 @@ namespace Common.Data.Tinnitus
             {
                 try
                 {
-                    // An object token yields null without the reader being advanced past it.
+                    // An object token (older data kept points, not bytes) is skipped and yields null.
                     if (reader.TokenType == JsonToken.StartObject)
+                    {
+                        reader.Skip();
                         return null;
+                    }
 
                     if (reader.TokenType == JsonToken.String)
                     {

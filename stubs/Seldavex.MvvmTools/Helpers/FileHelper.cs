@@ -26,9 +26,17 @@ namespace Seldavex.MvvmTools.Helpers.Implementations
             catch (Exception e)
             {
                 if (showError)
-                    MessageBox.Show(e.Message);
+                    ShowError(e.Message);
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Apart from CreateDirectory, so that only a shown error needs WPF loaded.
+        /// </summary>
+        private static void ShowError(string message)
+        {
+            MessageBox.Show(message);
         }
 
         /// <summary>
