@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using Common.Interfaces.Configuration;
 using Seldavex.MvvmTools.Helpers.Implementations;
@@ -12,9 +13,6 @@ namespace Common.SuiteTools
     /// </summary>
     public class Configuration : IConfiguration
     {
-        private byte[] m_key;
-        private byte[] m_iv;
-
         public string DataPath { get; set; } =
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Common", "Data");
 
@@ -33,25 +31,13 @@ namespace Common.SuiteTools
                     aes.GenerateKey();
                     aes.GenerateIV();
                     FileHelper.CreateDirectory(DataPath, false);
-                    File.WriteAllBytes(keyFile, Combine(aes.Key, aes.IV));
+                    File.WriteAllBytes(keyFile, aes.Key.Concat(aes.IV).ToArray());
                 }
                 var bytes = File.ReadAllBytes(keyFile);
-                m_key = new byte[32];
-                m_iv = new byte[16];
-                Array.Copy(bytes, m_key, 32);
-                Array.Copy(bytes, 32, m_iv, 0, 16);
+                aes.Key = bytes.Take(32).ToArray();
+                aes.IV = bytes.Skip(32).Take(16).ToArray();
             }
-            aes.Key = m_key;
-            aes.IV = m_iv;
             return aes;
-        }
-
-        private static byte[] Combine(byte[] key, byte[] iv)
-        {
-            var bytes = new byte[key.Length + iv.Length];
-            key.CopyTo(bytes, 0);
-            iv.CopyTo(bytes, key.Length);
-            return bytes;
         }
     }
 }
