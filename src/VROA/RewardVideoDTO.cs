@@ -48,9 +48,8 @@ namespace Common.Data.VROA
 
         public bool Equals(RewardVideoDTO r)
         {
-            // Null r makes the first two comparisons false, so r.FileSize is only reached when r
-            // is not null.
-            return (Equals(m_rewardVideoName, r?.m_rewardVideoName) &&
+            // A null r is never equal.
+            return r != null && (Equals(m_rewardVideoName, r?.m_rewardVideoName) &&
                     Equals(m_rewardVideoPath, r?.m_rewardVideoPath) &&
                     RewardVideoPathUri == r?.RewardVideoPathUri &&
                     Equals(FileSize, r.FileSize));

@@ -42,6 +42,7 @@ public class ToneDecayCurveData : BaseAudiometryCurveData<ToneDecayDataPoint> {
 
     public override object Clone() {
         var clone = new ToneDecayCurveData(Dispatcher);
+        SetClone(clone);
         // The new clone is empty, so this check holds whenever the source has points.
         if(clone.Count != Count)
             foreach(ToneDecayDataPoint point in this)

@@ -23,7 +23,7 @@ namespace Seldavex.MvvmTools.Helpers.Implementations
             var target = Activator.CreateInstance(type, true);
             foreach (var property in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (property.GetGetMethod() == null || property.GetSetMethod() == null
+                if (property.GetGetMethod() == null || property.GetSetMethod(true) == null
                     || property.GetIndexParameters().Length > 0
                     || property.IsDefined(typeof(CloneIgnoreAttribute), true))
                 {
