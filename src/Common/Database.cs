@@ -207,6 +207,7 @@ namespace Common.Data.Common
         /// </summary>
         private void LoadClients()
         {
+            m_clients.Clear();
             var dataTable = m_sqlDatabase.GetDataTable("SELECT * FROM clients");
             foreach (DataRow dataRow in dataTable.Rows)
             {

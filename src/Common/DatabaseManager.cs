@@ -215,7 +215,7 @@ namespace Common.Data.Common
         /// </summary>
         public static void NewSession()
         {
-            var moduleIds = Sessions.Select(s => s.ModuleId);
+            var moduleIds = Sessions.Select(s => s.ModuleId).ToList();
 
             if (!SaveUnsavedSessions())
                 return;
@@ -632,9 +632,9 @@ namespace Common.Data.Common
             foreach (ISession session in unassingedSessions)
                 SetSession(session);
 
-            // A journal with data moves to the new client. An empty one is replaced by that
-            // client's journal for today.
-            if (Journal is not null && Journal.HasData)
+            // A journal with data that belongs to no client moves to the new client. Otherwise it
+            // is replaced by that client's journal for today.
+            if (Journal is not null && Journal.HasData && Journal.Client is null)
             {
                 Journal.Client = Database.SelectedClient;
 
