@@ -137,6 +137,8 @@ namespace Common.Data.Common
                     // change instead of one per row.
                     using (new SuppressCollectionNotifications(m_sessions, true))
                     {
+                        // A retry after a failed load starts again from empty lists.
+                        m_sessions.Clear();
                         using (DataTable dataTable = SqlDb.GetDataTable("select * from sessions where clientid = '" + SqlId + "'"))
                         {
                             foreach (DataRow dataRow in dataTable.Rows)
@@ -157,6 +159,7 @@ namespace Common.Data.Common
 
                     using (new SuppressCollectionNotifications(m_journals, true))
                     {
+                        m_journals.Clear();
                         using (DataTable dataTable = SqlDb.GetDataTable("select * from journals where clientid = '" + SqlId + "'"))
                         {
                             foreach (DataRow dataRow in dataTable.Rows)
@@ -285,6 +288,8 @@ namespace Common.Data.Common
 
             if (!m_sqlId.HasValue)
             {
+                // The creation date is the time of the first save; updates keep it.
+                CreatedDate = DateTime.Now;
                 m_sqlId = SqlDb.Insert("clients", GetData());
             }
             else  //If the record already exist, update it instead
@@ -297,16 +302,14 @@ namespace Common.Data.Common
                 return false;
 
             ClientId = (int)m_sqlId.Value;
-            // CreatedDate is set to now after every save, including updates.
-            CreatedDate = DateTime.Now;
             // Rows[0] assumes the row just written can be read back.
             m_dataRow = SqlDb.GetDataTable("select * from clients where id = " + m_sqlId).Rows[0];
             return true;
         }
 
         /// <summary>
-        /// Deletes the client row; without cascading deletes each loaded session removes its own
-        /// rows. An unsaved client does nothing.
+        /// Deletes the client row; without cascading deletes each session, loaded first if needed,
+        /// removes its own rows. An unsaved client does nothing.
         /// </summary>
         public void RemoveFromDatabase()
         {
@@ -316,7 +319,7 @@ namespace Common.Data.Common
 
                 if (!Database.SqlDb.IsCascadingSupported)
                 {
-                    foreach (var session in m_sessions)
+                    foreach (var session in Sessions)
                     {
                         var sqlSession = session as Session;
                         sqlSession?.RemoveFromDatabase();

@@ -5,6 +5,7 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using Common.Data.Sql;
 using Common.Interfaces.Access;
@@ -133,7 +134,7 @@ namespace Common.Data.Common
         /// </summary>
         public bool SelectClient(IClient client)
         {
-            if (CanSwitchClientFunc == null || CanSwitchClientFunc())
+            if (CanSwitchClientFunc == null || CanSwitchClientFunc.GetInvocationList().Cast<Func<bool>>().All(f => f()))
             {
                 SelectedClient = client;
                 return true;

@@ -140,7 +140,7 @@ namespace Common.Data.Common
 
         public static bool CanSave => SupportDataSave && HasData && HasNewData;
 
-        public static bool HasData => Sessions.Any(n => (n as IObservableData).HasData) || ClientJournals?.Any(j => (j as IObservableData).HasNewData) == true;
+        public static bool HasData => Sessions.Any(n => (n as IObservableData).HasData) || ClientJournals?.Any(j => (j as IObservableData).HasData) == true;
 
         public static bool HasNewData => Sessions.Any(s => s.HasNewData) || ClientJournals?.Any(j => (j as IObservableData).HasNewData) == true;
         #endregion

@@ -27,6 +27,7 @@ public class BackupHelper : PropertyChangeHelper, IDisposable
     private bool m_hasBackup;
     private readonly Timer m_backupTimer;
     private bool m_autoBackup;
+    private bool m_disposed;
     private readonly IObservableCollection<ISession> m_sessions;
 
     public BackupHelper(IObservableCollection<ISession> sessions, IObservableCollection<IJournal> journals, int backupTimeMs = 10000)
@@ -35,10 +36,11 @@ public class BackupHelper : PropertyChangeHelper, IDisposable
         m_sessions.CollectionChanged += OnSessionsCollectionChanged;
         m_backupInterval = backupTimeMs;
         // The timer fires on a thread-pool thread, so Backup is queued to the UI dispatcher at
-        // idle priority. The timer is created stopped and only starts when AutoBackup turns on.
+        // idle priority, and skipped if AutoBackup was turned off meanwhile. The timer is created
+        // stopped and only starts when AutoBackup turns on.
         m_backupTimer = new Timer(_ =>
         {
-            Application.Current.Dispatcher.BeginInvoke(() => Backup(),
+            Application.Current.Dispatcher.BeginInvoke(() => { if (m_autoBackup) Backup(); },
                 DispatcherPriority.ApplicationIdle);
         });
     }
@@ -88,7 +90,7 @@ public class BackupHelper : PropertyChangeHelper, IDisposable
         {
             // Sets the field directly, so no change notification is raised. Any failure leaves the
             // previous value.
-            m_hasBackup = Directory.Exists(path) && Directory.GetFiles(path, "*.bak?").Any();
+            m_hasBackup = Directory.Exists(path) && Directory.GetFiles(path, "*.ba?").Any();
         }
         catch
         {
@@ -107,8 +109,12 @@ public class BackupHelper : PropertyChangeHelper, IDisposable
             try
             {
                 FileHelper.CreateDirectory(m_path, false);
+                // Held for the whole pass, so clearing waits for it, and a pass that starts after
+                // Dispose writes nothing.
+                lock (this)
                 foreach (ISession session in sessions)
                 {
+                    if (m_disposed) break;
                     // LoadBackup splits this name on '.' and reads the module from part 1 and the
                     // ear side from part 2, so m_name must not contain a dot.
                     string filename = Path.Combine(m_path, m_name + "." + session.ModuleId + "." + session.Earside);
@@ -187,7 +193,7 @@ public class BackupHelper : PropertyChangeHelper, IDisposable
                 // If HasBackup is false, no files are deleted even if some exist.
                 if (HasBackup)
                 {
-                    foreach (string f in Directory.EnumerateFiles(m_path, "*.bak?"))
+                    foreach (string f in Directory.EnumerateFiles(m_path, "*.ba?"))
                         File.Delete(f);
                     HasBackup = false;
                 }
@@ -210,7 +216,7 @@ public class BackupHelper : PropertyChangeHelper, IDisposable
                     m_hasBackup = false;
                     // Starts from false and turns true again for every file that does not match,
                     // so HasBackup stays set while other backups remain.
-                    foreach (string f in Directory.EnumerateFiles(m_path, "*.bak?"))
+                    foreach (string f in Directory.EnumerateFiles(m_path, "*.ba?"))
                     {
                         // Matches the tag between dots, ignoring case. For example, tag "Foo"
                         // matches "name.Foo.Left.bak".
@@ -327,6 +333,10 @@ public class BackupHelper : PropertyChangeHelper, IDisposable
     {
         lock (this)
         {
+            // A pass still pending must neither re-arm the disposed timer nor write.
+            m_autoBackup = false;
+            m_disposed = true;
+            m_sessions.CollectionChanged -= OnSessionsCollectionChanged;
             m_backupTimer?.Dispose();
             ClearBackup();
         }

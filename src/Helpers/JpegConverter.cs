@@ -37,7 +37,7 @@ public class JpegConverter : JsonConverter
         {
             using (var stream = new MemoryStream())
             {
-                var encoderParameters = new EncoderParameters(1);
+                using var encoderParameters = new EncoderParameters(1);
                 encoderParameters.Param[0] =
                     new EncoderParameter(Encoder.Quality, m_quality);
                 var jpegCodec = ImageCodecInfo.GetImageEncoders().FirstOrDefault(x => x.FormatID == ImageFormat.Jpeg.Guid);

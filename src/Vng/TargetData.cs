@@ -13,6 +13,8 @@ namespace Common.Data.Vng
 
         public TargetData(TargetData t) : base(t)
         {
+            Focus = t.Focus;
+            Parameter = t.Parameter;
         }
 
         public TargetData(EyePoint a) : base(a)

@@ -81,7 +81,7 @@ namespace Common.Data.Vo
                                   m_description = m_description,
                                   m_isSelected = m_isSelected,
                                   m_created = m_created,
-                                  m_image = (Bitmap) m_image.Clone()
+                                  m_image = (Bitmap) m_image?.Clone()
                               };
 
             return voDataImage;

@@ -54,14 +54,13 @@ namespace Common.Data.Aud.Speech
                 {
                     return null;
                 }
-                // Returns null when no point has the cached level, such as a cached 0 after the
-                // curve was emptied.
+                // Returns null when no point has the cached level.
                 return this.FirstOrDefault(p => p.Level == LastScoredLevel);
             }
             set
             {
-                // Assigning null or a point at level 0 picks the best-scoring point again instead
-                // of storing 0, as long as the curve has points.
+                // Assigning null or a point at level 0 picks the best-scoring point again; on an
+                // empty curve nothing is cached, so the next read picks it from the new points.
                 int level = value?.Level ?? 0;
                 if (level == LastScoredLevel)
                 {
@@ -72,7 +71,7 @@ namespace Common.Data.Aud.Speech
                 {
                     level = this.Aggregate((p1, p2) => p1.Score > p2.Score ? p1 : p2)?.Level ?? 0;
                 }
-                LastScoredLevel = level;
+                LastScoredLevel = (level == 0) && (Count == 0) ? null : level;
                 OnPropertyChanged(nameof(LastScoredDataPoint));
             }
         }

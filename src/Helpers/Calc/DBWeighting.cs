@@ -19,7 +19,7 @@ namespace Common.Data.Helpers.Calc
     public class DBWeighting
     {
         /// <summary>
-        /// The type is the only input to the cached gains besides the point count.
+        /// The type is the only input to the cached gains besides the point frequencies.
         /// </summary>
         private WeightingType m_type;
 
@@ -72,8 +72,7 @@ namespace Common.Data.Helpers.Calc
 
             for (int i = 0; i < points.Length; i++)
             {
-                // m_gains is indexed by position. It is rebuilt only when the point count changes,
-                // so new frequencies arriving with the same count reuse the old gains.
+                // m_gains is indexed by position; IsValid rebuilt it for these frequencies.
                 double tmp = m_gains![i].Gain;
                 points[i].Input += tmp;
                 points[i].Output += tmp;
@@ -118,7 +117,7 @@ namespace Common.Data.Helpers.Calc
         /// - points must not be null
         /// - points must contain at least one element
         /// 
-        /// If gains cache is null or count doesn't match points array, recalculates gains
+        /// If gains cache is null or its frequencies don't match the points, recalculates gains
         /// based on current frequencies using the current weighting type.
         /// </remarks>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -134,8 +133,8 @@ namespace Common.Data.Helpers.Calc
                 return false;
             }
 
-            // The cache is keyed on length only, not on the frequency values.
-            if (m_gains == null || m_gains.Count != points.Length)
+            // The cache is keyed on the frequencies, position by position.
+            if (m_gains == null || m_gains.Count != points.Length || m_gains.Where((g, i) => g.Frequency != points[i].Frequency).Any())
             {
                 Init(points.Select(p => p.Frequency));
             }
@@ -172,7 +171,7 @@ namespace Common.Data.Helpers.Calc
         /// <returns>Correction value in dB to be added to the signal level</returns>
         /// <remarks>
         /// - A-weighting: Standard acoustical weighting with P1, F1, F2 poles
-        /// - C-weighting: Alternative weighting with P1, F0 poles
+        /// - C-weighting: Alternative weighting with P1, F3 poles
         /// - D-weighting: IEC 537 standard for assessing aircraft noise annoyance (f in range 20 Hz to 20 kHz)
         /// Returns 0 for Z weighting; any other type uses A-weighting.
         /// </remarks>
@@ -183,8 +182,8 @@ namespace Common.Data.Helpers.Calc
             double f = frequency;
             double f2 = f * f;
             const double F3 = 1.48693636e8;
-            // A, C and D share the constants P1 and F3. Because P1 is declared in the A case, the
-            // C and D cases depend on that declaration staying in the same switch block.
+            // A and C share the constants P1 and F3. Because P1 is declared in the A case, the C
+            // case depends on that declaration staying in the same switch block.
             switch (type)
             {
                 case WeightingType.A:
@@ -201,19 +200,18 @@ namespace Common.Data.Helpers.Calc
                     break;
 
                 case WeightingType.C:
-                    const double C0 = 0.17;
-                    const double F0 = 25122.25;
-                    // C-weighting uses f^3 and a single sqrt term, so its roll-off is gentler than
-                    // A-weighting's.
-                    ret = C0 + Calc.Amp2Db((F3 * Math.Pow(f, 3)) / ((f2 + P1) * (f2 + F3) * Math.Sqrt(f2 + F0)));
+                    const double C0 = 0.06;
+                    // C-weighting has no F1/F2 terms, so it only rolls off at the P1 and F3
+                    // corners.
+                    ret = C0 + Calc.Amp2Db((F3 * f2) / ((f2 + P1) * (f2 + F3)));
                     break;
 
                 // IEC 537 standards in range of 20 - 20kHz
                 case WeightingType.D:
-                    const double D0 = 0.06;
-                    // D-weighting as written has no F1/F2 terms, so it only rolls off at the P1
-                    // and F3 corners.
-                    ret = D0 + Calc.Amp2Db((F3 * f2) / ((f2 + P1) * (f2 + F3)));
+                    // D-weighting's h(f) gives its rise to about +11 dB near 3 kHz; the scale
+                    // 6.8966888496476e-5 normalises the gain to 0 dB at 1 kHz.
+                    double h = (Math.Pow(1037918.48 - f2, 2) + 1080768.16 * f2) / (Math.Pow(9837328 - f2, 2) + 11723776 * f2);
+                    ret = Calc.Amp2Db(f / 6.8966888496476e-5 * Math.Sqrt(h / ((f2 + 79919.29) * (f2 + 1345600))));
                     break;
 
                 case WeightingType.Z:

@@ -270,10 +270,11 @@ namespace Common.Data.Helpers.Calc
 			double? score1 = null;
 			double? score2 = null;
 
-			// Walks the points as a sliding pair, stopping at an exact 50% hit or as soon as the
-			// second score passes 50, so the pair brackets the threshold.
+			// Walks the scored points as a sliding pair, stopping at an exact 50% hit or as soon as
+			// the second score passes 50, so the pair brackets the threshold.
 			foreach (var point in CurveData)
 			{
+				if (!point.HasScore()) continue;
 				if (point1 == null)
 				{
 					point1 = point;
@@ -299,8 +300,6 @@ namespace Common.Data.Helpers.Calc
 					point1 = point2;
 					point2 = point;
 					score1 = score2;
-					// If the new point has no score, score2 keeps the previous value while point2
-					// moves on.
 					if (point2.HasScore()) score2 = point2.GetScore();
 				}
 
@@ -315,7 +314,8 @@ namespace Common.Data.Helpers.Calc
 				if (score2 > 50) break;
 			}
 
-			if (score1 != null && score2 != null)
+			// Only a pair on both sides of 50% gives a result; no level is extrapolated.
+			if (score1 != null && score2 != null && (score1 - 50) * (score2 - 50) < 0)
 			{
 				// Linear interpolation to 50%, e.g. 40 dB at 30% and 50 dB at 70% gives a = 10/40
 				// = 0.25 and a result of 0.25 * 20 + 40 = 45 dB.

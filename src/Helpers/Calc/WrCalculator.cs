@@ -364,12 +364,11 @@ namespace Common.Data.Helpers.Calc
                         double? s1 = null, s2 = null;
                         foreach (var point in CurveData)
                         {
-                            if (!point.Status.IsLikeValid())
+                            if (!point.Status.IsLikeValid() || !point.HasScore())
                                 continue;
 
-                            // Walks valid-like points as a sliding pair (p1, p2) until the target
-                            // score is met exactly or passed. A point without a score keeps the
-                            // previous s2, so the pair can carry a stale score.
+                            // Walks valid-like scored points as a sliding pair (p1, p2) until the
+                            // target score is met exactly or passed.
                             if (p1 == null)
                             {
                                 p1 = point;
@@ -413,7 +412,10 @@ namespace Common.Data.Helpers.Calc
                             if (s2 > WrCalculationScore)
                                 break;
                         }
-                        if (p1 != null && p2 != null && s1.HasValue && s2.HasValue)
+                        // Only a pair on both sides of the target gives a result; no level is
+                        // extrapolated.
+                        if (p1 != null && p2 != null && s1.HasValue && s2.HasValue &&
+                            (s1.Value - WrCalculationScore) * (s2.Value - WrCalculationScore) < 0)
                         {
                             // Get within range
                             var ratio = (p2.Level - p1.Level) / (s2.Value - s1.Value);

@@ -44,17 +44,16 @@ namespace Common.Data.Vng.Gaze
                 return null;
 
             var list = new List<EyesData>(n);
-            // Each sample is added twice, once per eye pass, and each copy changes only that eye,
-            // so the result has 2n entries.
+            // One entry per sample, with both eyes shifted by the target.
             foreach (var eyesData in m_eyesList)
-            foreach (EyeSide eye in new[] {EyeSide.Left, EyeSide.Right})
             {
                 var diffData = new EyesData(eyesData);
-                if (eyesData[eye] != null)
-                    diffData[eye] = new EyeData(
-                                                eyesData[eye].X - TargetData.X,
-                                                eyesData[eye].Y - TargetData.Y,
-                                                eyesData[eye].IsBlinking);
+                foreach (EyeSide eye in new[] {EyeSide.Left, EyeSide.Right})
+                    if (eyesData[eye] != null)
+                        diffData[eye] = new EyeData(
+                                                    eyesData[eye].X - TargetData.X,
+                                                    eyesData[eye].Y - TargetData.Y,
+                                                    eyesData[eye].IsBlinking);
 
                 list.Add(diffData);
             }

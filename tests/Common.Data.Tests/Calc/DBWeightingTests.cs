@@ -30,6 +30,11 @@ namespace Common.Data.Tests.Calc
             Assert.Equal(50 - 19.14, points[0].Input, 0.01);
             Assert.Equal(60 - 19.14, points[0].Output, 0.01);
             Assert.Equal(50, points[1].Input, 0.01);
+            // Same count, other frequencies: the gains follow the frequencies.
+            points = new[] { new ProbePoint { Frequency = 1000, Input = 50 }, new ProbePoint { Frequency = 100, Input = 50 } };
+            weighting.Process(points);
+            Assert.Equal(50, points[0].Input, 0.01);
+            Assert.Equal(50 - 19.14, points[1].Input, 0.01);
 
             weighting.Type = WeightingType.Z;
             points = Frame();
@@ -42,14 +47,14 @@ namespace Common.Data.Tests.Calc
         }
 
         [Fact]
-        public void CAndDWeightingAreNearZeroAtOneKilohertzAndRollOffLessThanA()
+        public void CAndDWeightingFollowTheirStandardCurves()
         {
-            var a100 = Gain(WeightingType.A, 100);
-            foreach (var type in new[] { WeightingType.C, WeightingType.D })
-            {
-                Assert.Equal(0, Gain(type, 1000), 0.01);
-                Assert.InRange(Gain(type, 100), a100 + 10, 0);
-            }
+            // C: -0.3 dB at 100 Hz, -1.3 dB at 50 Hz. D: 0 dB at 1 kHz, +8 dB at 2 kHz.
+            Assert.Equal(0, Gain(WeightingType.C, 1000), 0.01);
+            Assert.Equal(-0.3, Gain(WeightingType.C, 100), 0.05);
+            Assert.Equal(-1.3, Gain(WeightingType.C, 50), 0.05);
+            Assert.Equal(0, Gain(WeightingType.D, 1000), 0.05);
+            Assert.Equal(8.0, Gain(WeightingType.D, 2000), 0.1);
         }
     }
 }

@@ -78,6 +78,12 @@ namespace Common.Data.Tests.Calc
             // 80% at 20 dB and 90% at 30 dB extrapolate to -10 dB.
             calc.CurveData = new SpeechRecognitionCurveData { Pt(20, 80), Pt(30, 90) };
             Assert.Null(calc.Srt);
+            // Scores all above 50% give no SRT, even where the extrapolated level is in range.
+            calc.CurveData = new SpeechRecognitionCurveData { Pt(60, 80), Pt(70, 90) };
+            Assert.Null(calc.Srt);
+            // An unscored point is passed over: 30% at 45 dB and 70% at 55 dB give 50 dB.
+            calc.CurveData = new SpeechRecognitionCurveData { Pt(40, 20), Pt(45, 30), new SpeechDataPoint { Level = 50 }, Pt(55, 70) };
+            Assert.Equal(50, calc.Level);
 
             var single = new SpeechRecognitionCurveData { Pt(30, 20, AudStatus.NoResponse) };
             single.IsReadOnly = true;

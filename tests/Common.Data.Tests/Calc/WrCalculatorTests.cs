@@ -59,6 +59,11 @@ namespace Common.Data.Tests.Calc
             Assert.Equal(45, calc.Level);
             Assert.Equal(35, calc.MaskingLevel);
             Assert.Equal(20, curve.WrScore.WordCount);
+            // A target outside the measured scores gives no result rather than an extrapolation.
+            calc.WrCalculationScore = 20;
+            Assert.Null(calc.Level);
+            calc.WrCalculationScore = 95;
+            Assert.Null(calc.Level);
 
             calc.WrCalculationMethod = WrCalculationMethod.First;
             calc.WrCalculationScore = 95;

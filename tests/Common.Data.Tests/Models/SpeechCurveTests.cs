@@ -66,7 +66,7 @@ namespace Common.Data.Tests.Models
             Assert.Null(curve.CurrentDataPoint);
             curve.Clear();
             curve.Add(new SpeechDataPoint { Level = 60, FixedScore = 10 });
-            Assert.Null(curve.LastScoredDataPoint);
+            Assert.Equal(60, curve.LastScoredDataPoint.Level);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -96,10 +97,14 @@ namespace Common.Data.Tests.Store
         public void ClearBackupOfAModuleRemovesOnlyItsFileAndDisposeRemovesAll()
         {
             using var helper = BackupAndWait();
+            // Interim files left by failed writes are cleared with their backups.
+            foreach (var moduleId in new[] { ModuleId.Audiometry, ModuleId.Tinnitus })
+                File.Copy(BakFile(moduleId), Path.ChangeExtension(BakFile(moduleId), ".ba2"));
 
             helper.ClearBackup(ModuleId.Audiometry);
 
             Assert.False(File.Exists(BakFile(ModuleId.Audiometry)));
+            Assert.False(File.Exists(Path.ChangeExtension(BakFile(ModuleId.Audiometry), ".ba2")));
             Assert.True(File.Exists(BakFile(ModuleId.Tinnitus)));
             Assert.True(helper.HasBackup);
             Assert.False(helper.LoadBackup(new[] { Audiogram(0) }.ToList<ISession>()));
@@ -107,6 +112,36 @@ namespace Common.Data.Tests.Store
             helper.Dispose();
 
             Assert.Empty(Directory.GetFiles(Folder));
+        }
+
+        [Fact]
+        public void DisposeDuringABackupPassLeavesNoBackupAndNoTimerToRearm()
+        {
+            var oldContext = SynchronizationContext.Current;
+            var context = new QueueingContext();
+            SynchronizationContext.SetSynchronizationContext(context);
+            try
+            {
+                var helper = new BackupHelper(m_sessions, "backup", Folder, true, 600000);
+                helper.Backup();
+                helper.Dispose();
+
+                // The pass's completion runs after Dispose, as it would on the UI thread.
+                Assert.True(context.Posts.TryTake(out var completed, 5000));
+                completed();
+                Assert.Empty(Directory.GetFiles(Folder));
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(oldContext);
+            }
+        }
+
+        private sealed class QueueingContext : SynchronizationContext
+        {
+            public readonly BlockingCollection<Action> Posts = new BlockingCollection<Action>();
+
+            public override void Post(SendOrPostCallback d, object state) => Posts.Add(() => d(state));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Common.Data.Common;
 using Common.Data.Enums;
 using Common.Data.Tinnitus;
@@ -69,6 +70,25 @@ namespace Common.Data.Tests.Store
             Assert.Equal("Anna", loaded.FirstName);
             Assert.Null(loaded.DateOfBirth);
             Assert.True(loaded.IsActive);
+
+            // Later saves keep the stored creation date.
+            m_db.Sql.Update("clients", new Dictionary<string, string> { { "createdate", "2020-01-02 03:04:05" } }, "id=" + id);
+            loaded = Load(id);
+            loaded.Comment = "edited";
+            Assert.True(loaded.Save() && loaded.Save());
+            Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5), Load(id).CreatedDate);
+        }
+
+        [Fact]
+        public void AnyHandlerCanVetoTheClientSwitch()
+        {
+            var database = new Database();
+            var client = new Client();
+            database.CanSwitchClientFunc += () => false;
+            database.CanSwitchClientFunc += () => true;
+
+            Assert.False(database.SelectClient(client));
+            Assert.Null(database.SelectedClient);
         }
 
         [Fact]
