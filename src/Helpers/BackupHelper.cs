@@ -290,13 +290,13 @@ public class BackupHelper : PropertyChangeHelper, IDisposable
     {
         lock (this)
         {
-            bool b = false;
+            bool loaded = false;
             List<(ModuleId moduleId, Earside earside)> loadedData = [];
             if (LoadBackup(sessions, "*.ba2", loadedData))
-                b = true;
+                loaded = true;
             if (LoadBackup(sessions, "*.bak", loadedData))
-                b = true;
-            return b;
+                loaded = true;
+            return loaded;
         }
     }
     

@@ -15,15 +15,15 @@ namespace Common.Data.Helpers;
 /// </summary>
 public class JpegConverter : JsonConverter
 {
-    private const int DefaultJpeqQuality = 90;
+    private const int DefaultJpegQuality = 90;
     
-    private readonly int m_quality = DefaultJpeqQuality;
+    private readonly int m_quality = DefaultJpegQuality;
 
     public JpegConverter()
     {
         var vo = SuiteProps.GetSetting<VoSettings>();
         // Falls back to quality 90 when there are no settings or no value is set.
-        m_quality = vo?.JpeqQuality ?? DefaultJpeqQuality;
+        m_quality = vo?.JpeqQuality ?? DefaultJpegQuality;
     }
 
     public JpegConverter(int quality)

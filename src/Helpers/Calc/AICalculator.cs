@@ -166,8 +166,7 @@ namespace Common.Data.Helpers.Calc
         /// </remarks>
         private void CalculateAI()
         {
-            double? ai = CalculateAI(this.CurveData);
-            this.AIValue = ai;
+            this.AIValue = CalculateAI(this.CurveData);
         }
     }
 }

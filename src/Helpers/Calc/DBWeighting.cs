@@ -73,9 +73,9 @@ namespace Common.Data.Helpers.Calc
             for (int i = 0; i < points.Length; i++)
             {
                 // m_gains is indexed by position; IsValid rebuilt it for these frequencies.
-                double tmp = m_gains![i].Gain;
-                points[i].Input += tmp;
-                points[i].Output += tmp;
+                double gain = m_gains![i].Gain;
+                points[i].Input += gain;
+                points[i].Output += gain;
             }
         }
 
@@ -155,11 +155,11 @@ namespace Common.Data.Helpers.Calc
         private void Init(IEnumerable<int> frequencies)
         {
             m_gains = new List<GainPoint>();
-            foreach (int v in frequencies)
+            foreach (int frequency in frequencies)
             {
                 // A frequency of 0 gives a zero amplitude ratio for A, C and D weighting, so the
                 // gain depends on how Amp2Db handles zero.
-                m_gains.Add(new GainPoint(v, CalcWeight(m_type, v)));
+                m_gains.Add(new GainPoint(frequency, CalcWeight(m_type, frequency)));
             }
         }
 

@@ -61,13 +61,13 @@ namespace Common.Data.Helpers.Calc
             {
                 // The double value is rounded to the integer window size; for example 2.5 becomes
                 // 3.
-                int tmp = (int)Math.Round(value, MidpointRounding.AwayFromZero);
-                if (tmp == m_averageCount)
+                int count = (int)Math.Round(value, MidpointRounding.AwayFromZero);
+                if (count == m_averageCount)
                 {
                     return;
                 }
 
-                m_averageCount = tmp;
+                m_averageCount = count;
                 // Changing the window discards the running state. The next Process call restarts
                 // from that frame alone.
                 Reset();
@@ -209,10 +209,10 @@ namespace Common.Data.Helpers.Calc
                 {
                     // The oldest frame's values are subtracted before the new frame is added, so
                     // the sum always covers exactly the queued frames.
-                    TPoint[] tmp = m_measurements.Dequeue();
-                    for (int i = 0; i < tmp.Length; i++)
+                    TPoint[] oldest = m_measurements.Dequeue();
+                    for (int i = 0; i < oldest.Length; i++)
                     {
-                        Subtract(ref m_sum[i], ref tmp[i]);
+                        Subtract(ref m_sum[i], ref oldest[i]);
                     }
                 }
 

@@ -251,14 +251,14 @@ namespace Common.Data.Helpers.Calc
 
 			if (CurveData.Count == 1)
 			{
-				var p = CurveData.First();
-				var s = p.GetScore();
+				var point = CurveData.First();
+				var score = point.GetScore();
 				// A single point is usable only when it is exactly 50% or has an invalid status,
 				// since there is nothing to interpolate against.
-				if (s == 50 || p.Status.IsInvalid())
+				if (score == 50 || point.Status.IsInvalid())
 				{
-					m_pointsUsedInCalculation.Add(p);
-					SetSrt(p);
+					m_pointsUsedInCalculation.Add(point);
+					SetSrt(point);
 					return;
 				}
 				Srt = null;

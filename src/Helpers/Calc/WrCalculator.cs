@@ -248,7 +248,7 @@ namespace Common.Data.Helpers.Calc
                 var level = point.Level;
                 // For a binaural curve the point's masking level is treated as the second ear's
                 // level rather than as masking.
-                double? level2 = point.MaskingLevel != null ? point.MaskingLevel.Value : (double?)null;
+                double? level2 = point.MaskingLevel;
                 SetWr(score, level, level2, point.GetRealCount(), CurveData.IsBinaural);
             }
         }
@@ -336,8 +336,8 @@ namespace Common.Data.Helpers.Calc
                 case WrCalculationMethod.First:
                     {
                         // Get first sample with max score
-                        var mp = CurveData.FirstOrDefault(p => p.Status.IsLikeValid() && p.Score >= WrCalculationScore);
-                        SetWr(mp);
+                        var point = CurveData.FirstOrDefault(p => p.Status.IsLikeValid() && p.Score >= WrCalculationScore);
+                        SetWr(point);
                         break;
                     }
                 case WrCalculationMethod.Interpolate:
@@ -379,7 +379,7 @@ namespace Common.Data.Helpers.Calc
                                     {
                                         // Exact match on the first valid point; masking is
                                         // reported unmapped because binaural was excluded above.
-                                        SetWr(s1.Value, p1.Level, p1.MaskingLevel.HasValue ? (double) p1.MaskingLevel : (double?) null,
+                                        SetWr(s1.Value, p1.Level, p1.MaskingLevel,
                                             p1.GetRealCount(), false);
                                         return;
                                     }
@@ -404,7 +404,7 @@ namespace Common.Data.Helpers.Calc
 
                             if (s2 == WrCalculationScore)
                             {
-                                SetWr(s2.Value, p2.Level, p2.MaskingLevel.HasValue ? (double) p2.MaskingLevel : (double?) null,
+                                SetWr(s2.Value, p2.Level, p2.MaskingLevel,
                                     p2.GetRealCount(), false);
                                 return;
                             }
@@ -424,7 +424,7 @@ namespace Common.Data.Helpers.Calc
                             // 120 yields no result.
                             if (level > 0 && level < 120)
                             {
-                                SetWr(WrCalculationScore, level, p1.MaskingLevel.HasValue ? (double)p1.MaskingLevel : (double?)null,
+                                SetWr(WrCalculationScore, level, p1.MaskingLevel,
                                     p1.GetRealCount().HasValue && p2.GetRealCount().HasValue ? p1.GetRealCount() + p2.GetRealCount() : null,
                                     false);       
                             }
