@@ -47,10 +47,9 @@ namespace Common.Data.Aud.Common
         {
             get
             {
-                var rslt = this.Where(n => n?.TransducerData?.CalibrationDate != null)
+                return this.Where(n => n?.TransducerData?.CalibrationDate != null)
                     .OrderBy(n => n?.TransducerData?.CalibrationDate)
                     .FirstOrDefault()?.TransducerData.CalibrationDate;
-                return rslt != null ? rslt : null;
             }
         }
     }

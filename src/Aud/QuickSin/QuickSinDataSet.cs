@@ -38,11 +38,10 @@ namespace Common.Data.Aud.QuickSin
         {
             get
             {
-                var rslt = this
+                return this
                     .Where(n => n?.TransducerData?.CalibrationDate != null)
                     .OrderBy(n => n?.TransducerData?.CalibrationDate)
                     .FirstOrDefault()?.TransducerData.CalibrationDate;
-                return rslt != null ? rslt : null;
             }
         }
 

@@ -50,30 +50,30 @@ public class SpeechRecognitionDataSet : BaseAudDataSet<SpeechRecognitionCurveDat
                                   && d.AudioMode == audioMode
                                   && (!aided.HasValue || (d.IsAided == aided.Value)));
         } else {
-            IEnumerable<SpeechRecognitionCurveData> n0;
+            IEnumerable<SpeechRecognitionCurveData> candidates;
             if(audioMode == AudioMode.None)
-                n0 = this.Where(d => d != null
-                                && d.Earside == earside
-                                && (!aided.HasValue || (d.IsAided == aided.Value)));
+                candidates = this.Where(d => d != null
+                                        && d.Earside == earside
+                                        && (!aided.HasValue || (d.IsAided == aided.Value)));
             else
-                n0 = this.Where(d => d != null
-                                && d.Earside == earside
-                                && d.AudioMode == audioMode
-                                && (!aided.HasValue || (d.IsAided == aided.Value)));
-            if(n0 == null)
+                candidates = this.Where(d => d != null
+                                        && d.Earside == earside
+                                        && d.AudioMode == audioMode
+                                        && (!aided.HasValue || (d.IsAided == aided.Value)));
+            if(candidates == null)
                 return null;
             // Without a transducer, air conduction is preferred, then free field, then bone
             // conduction; the first type that yields any curve wins.
-            data = n0.Where(d => d != null && d.TransducerData.Transducer.Type.IsAC()
-                                    && (!aided.HasValue || (d.IsAided == aided.Value)));
+            data = candidates.Where(d => d != null && d.TransducerData.Transducer.Type.IsAC()
+                                            && (!aided.HasValue || (d.IsAided == aided.Value)));
             // Any() enumerates the deferred query, so each fallback re-runs the filters over the
             // set.
             if(data?.Any() != true)
-                data = n0.Where(d => d != null && d.TransducerData.Type.IsFF()
-                                        && (!aided.HasValue || (d.IsAided == aided.Value)));
+                data = candidates.Where(d => d != null && d.TransducerData.Type.IsFF()
+                                                && (!aided.HasValue || (d.IsAided == aided.Value)));
             if(data?.Any() != true)
-                data = n0.Where(d => d != null && d.TransducerData.Type.IsBC()
-                                        && (!aided.HasValue || (d.IsAided == aided.Value)));
+                data = candidates.Where(d => d != null && d.TransducerData.Type.IsBC()
+                                                && (!aided.HasValue || (d.IsAided == aided.Value)));
         }
         if(data != null) {
             SpeechRecognitionCurveData? result = null;
