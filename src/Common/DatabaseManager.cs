@@ -140,9 +140,9 @@ namespace Common.Data.Common
 
         public static bool CanSave => SupportDataSave && HasData && HasNewData;
 
-        public static bool HasData => Sessions.Any(n => (n as IObservableData).HasData) || ClientJournals?.Any(j => (j as IObservableData).HasData) == true;
+        public static bool HasData => Sessions.Any(n => n.HasData) || ClientJournals?.Any(j => j.HasData) == true;
 
-        public static bool HasNewData => Sessions.Any(s => s.HasNewData) || ClientJournals?.Any(j => (j as IObservableData).HasNewData) == true;
+        public static bool HasNewData => Sessions.Any(s => s.HasNewData) || ClientJournals?.Any(j => j.HasNewData) == true;
         #endregion
 
         #region Private
@@ -343,7 +343,7 @@ namespace Common.Data.Common
 
             // Sessions hold at most one entry per module and ear pair. Any existing entry for the
             // pair is unhooked and replaced.
-            ISession toRemove = Sessions.FirstOrDefault(n => (n as ISessionData).ModuleId == session.ModuleId && (n as ISessionData).Earside == session.Earside);
+            ISession toRemove = Sessions.FirstOrDefault(n => n.ModuleId == session.ModuleId && n.Earside == session.Earside);
 
             if (toRemove == session)
                 return;
@@ -510,15 +510,15 @@ namespace Common.Data.Common
             {
                 // DataSaveIn gives the module under which this module's sessions are stored, so
                 // every lookup below uses that module, not the listed one.
-                var db = moduleId.DataSaveIn();
+                var storedModuleId = moduleId.DataSaveIn();
 
-                foreach (var earside in db.EarsideForSessions())
+                foreach (var earside in storedModuleId.EarsideForSessions())
                 {
                     // Slots that are already filled are left alone, so unsaved work survives a
                     // reload.
-                    if (!Sessions.Any(n => n.ModuleId == db && n.Earside == earside))
+                    if (!Sessions.Any(n => n.ModuleId == storedModuleId && n.Earside == earside))
                     {
-                        if (m_launchSession is not null && m_launchSession.ModuleId == db && earside == m_launchSession.Earside)
+                        if (m_launchSession is not null && m_launchSession.ModuleId == storedModuleId && earside == m_launchSession.Earside)
                             SetSession(m_launchSession);
                         else
                         {
@@ -526,19 +526,19 @@ namespace Common.Data.Common
 
                             if (sessionList is not null)
                             {
-                                var createDate = sessionList.Where(s => s.ModuleId == db && s.Earside == earside);
+                                var slotSessions = sessionList.Where(s => s.ModuleId == storedModuleId && s.Earside == earside);
 
                                 // With a launch session open, the newest stored session no newer
                                 // than the launch session is chosen. This keeps the other modules
                                 // at the same point in time.
                                 if (m_launchSession is not null)
-                                    session = createDate?.Where(s => s.CreationDate <= m_launchSession.CreationDate).FirstOrDefault();
+                                    session = slotSessions?.Where(s => s.CreationDate <= m_launchSession.CreationDate).FirstOrDefault();
                                 else
-                                    session = createDate?.FirstOrDefault();
+                                    session = slotSessions?.FirstOrDefault();
                             }
 
                             if (session is null)
-                                session = Database?.CreateSession(db, earside);
+                                session = Database?.CreateSession(storedModuleId, earside);
 
                             SetSession(session);
                         }
@@ -598,7 +598,7 @@ namespace Common.Data.Common
             // The lists are taken before any replacement, because SetSession changes m_sessions
             // during the steps below.
             List<ISession> assignedSessions = m_sessions.Where(s => s.Client is not null).ToList();
-            List<ISession> unassingedSessions = m_sessions.Where(s => s.Client is null && s.HasNewData).ToList();
+            List<ISession> unassignedSessions = m_sessions.Where(s => s.Client is null && s.HasNewData).ToList();
 
             foreach (ISession session in assignedSessions)
                 SetSession(m_database.CreateSession(session.ModuleId, session.Earside));
@@ -629,7 +629,7 @@ namespace Common.Data.Common
 
             // Unsaved unbound sessions are set last, so they win over the stored sessions loaded
             // above for the same module and ear.
-            foreach (ISession session in unassingedSessions)
+            foreach (ISession session in unassignedSessions)
                 SetSession(session);
 
             // A journal with data that belongs to no client moves to the new client. Otherwise it
