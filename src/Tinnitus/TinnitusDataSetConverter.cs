@@ -31,10 +31,8 @@ namespace Common.Data.Tinnitus
                     {
                         // The string is read through JToken so that Json.NET's byte[] conversion
                         // handles the base64 text.
-                        var jsonContext = JToken.Load(reader);
-                        var blobData = jsonContext.ToObject<byte[]>();
-
-                        return blobData;
+                        var token = JToken.Load(reader);
+                        return token.ToObject<byte[]>();
                     }
                 }
                 catch (Exception e)

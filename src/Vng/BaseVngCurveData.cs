@@ -66,12 +66,10 @@ namespace Common.Data.Vng
         public TimeSpan? GetTotalTime()
         {
             // Null when the list is null or empty; a single sample gives a zero span.
-            var dataTimeFinish = m_eyesList?.LastOrDefault()?.DateTime;
-            var dataTimeStart = m_eyesList?.FirstOrDefault()?.DateTime;
+            var finishTime = m_eyesList?.LastOrDefault()?.DateTime;
+            var startTime = m_eyesList?.FirstOrDefault()?.DateTime;
 
-            var dataTimeDiff = dataTimeFinish - dataTimeStart;
-
-            return dataTimeDiff;
+            return finishTime - startTime;
         }
 
         public DateTime? GetStartTime()
@@ -136,8 +134,7 @@ namespace Common.Data.Vng
         {
             // Throws InvalidCastException when the clone is not a VngCurveData, such as a plain
             // BaseVngCurveData instance.
-            var curveData = (VngCurveData) base.Clone();
-            return curveData;
+            return (VngCurveData) base.Clone();
         }
     }
 }

@@ -69,14 +69,14 @@ namespace Common.Data.Vng
             if (index == Count - 2)
                 return Last.Previous;
 
-            var next = First;
+            var node = First;
             var i = 0;
-            while (next != null)
+            while (node != null)
             {
                 if (i == index)
-                    return next;
+                    return node;
                 i++;
-                next = next.Next;
+                node = node.Next;
             }
 
             return null;

@@ -17,7 +17,7 @@ namespace Common.Data.Vng
             Parameter = t.Parameter;
         }
 
-        public TargetData(EyePoint a) : base(a)
+        public TargetData(EyePoint point) : base(point)
         {
         }
 
