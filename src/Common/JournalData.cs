@@ -119,22 +119,21 @@ namespace Common.Data.Common
 						using (var stream = new MemoryStream(bytes))
 						{
 							var textRange = new TextRange(Document.ContentStart, Document.ContentEnd);
-							bool _TryLoad(string format)
+							bool TryLoad(string format)
 							{
 								try
 								{
 									stream.Position = 0;
 									if (textRange.CanLoad(format)) textRange.Load(stream, format);
 									return true;
-								} catch (Exception e)
+								} catch (Exception)
 								{
-									_ = e.InnerException;
 								}
 								return false;
 							}
 							// When the RTF does not load, the raw text is logged and the document
 							// is cleared; after a successful load it returns early.
-							if (!_TryLoad(DataFormats.Rtf))
+							if (!TryLoad(DataFormats.Rtf))
 							{
 								ErrorLogger.Log("NoahJournal", "Bad RTF format:\n" + Encoding.UTF8.GetString(value));
 							}

@@ -26,7 +26,7 @@ namespace Common.Data.Helpers.Calc
         public PTACalculator(IObservableEnumerable<int> frequencies, AudiometryCurveData curveData) : base(curveData)
         {
             m_frequencies = frequencies;
-            ((INotifyCollectionChanged)m_frequencies).CollectionChanged += OnFrequenciesCollectionChanged;
+            m_frequencies.CollectionChanged += OnFrequenciesCollectionChanged;
             CalculatePta();
         }
 
